@@ -15,8 +15,7 @@ namespace Torrimex.Navsuite.CreateTidesFile
 			string crcName = null;
 			try
 			{
-				// With no argument the path is ".", which File.Create cannot open as a file.
-				string path = (args.Length == 0) ? "." : args[0];
+				string path = (args.Length == 0) ? "Tides.dat" : args[0];
 				crcName = CreateFile(path);
 				Console.WriteLine((crcName == null) ? path + " not created" : path + " created");
 			}
