@@ -41,6 +41,7 @@ namespace Torrimex.Navsuite.CreateTidesFile
 			CMapSDKInterop.GeoDatabase.IGeoDataSet pIGeoDataSet = null;
 			CMapSDKInterop.GeoDatabase.IGeoObjectIterator pIGeoObjectIt = null;
 			CMapSDKInterop.GeoDatabase.IGeoObject pIGeoObject = null;
+			FileStream stream = null;
 
 			try
 			{
@@ -81,7 +82,7 @@ namespace Torrimex.Navsuite.CreateTidesFile
 								GlobePoint pos = new GlobePoint(Angle.Nrm(lat), Angle.Nrm(lon));
 								// value here holds the AT_TIMZON attribute read last; the double
 								// unbox throws if that variant is not a boxed double, and the
-								// catch then deletes the file.
+								// catch keeps any old file.
 								tides.Add(new TidePosition(pIGeoObject.GUID, pos, (float)((double)(value))));
 							}
 						}
@@ -107,7 +108,7 @@ namespace Torrimex.Navsuite.CreateTidesFile
 				}
 				catch { }
 
-				FileStream stream = File.Create(path);
+				stream = File.Create(path);
 				try
 				{
 					int count = tides.Count;
@@ -133,7 +134,8 @@ namespace Torrimex.Navsuite.CreateTidesFile
 				TraceLogFilter.Default.WriteLine("Create Tides {0}", ex.ToString());
 				// A failure after File.Create leaves a partial file, so it is removed and null
 				// returned, which Main reports as exit code -1.
-				File.Delete(path);
+				if (stream != null)
+					File.Delete(path);
 				return null;
 			}
 			finally

@@ -111,7 +111,7 @@ namespace CMapSDKInterop.GeoDatabase
 		public uint ClassCode => (uint)Enum.Parse(typeof(GeoClassCodes), Fields[1]);
 		public Guid GUID => new Guid(Fields[2]);
 
-		// The int range spans the circle; 180 degrees wraps to int.MinValue.
+		// 180 degrees wraps to int.MinValue.
 		public int Normalized(int field)
 		{
 			return (int)(long)Math.Round(double.Parse(Fields[field], CultureInfo.InvariantCulture) * 2147483648.0 / 180);
