@@ -12,18 +12,18 @@ namespace Torrimex.Navsuite.CreateTidesFile
 	{
 		static int Main(string[] args)
 		{
-			string crcName = null;
+			string created = null;
 			try
 			{
 				string path = (args.Length == 0) ? "Tides.dat" : args[0];
-				crcName = CreateFile(path);
-				Console.WriteLine((crcName == null) ? path + " not created" : path + " created");
+				created = CreateFile(path);
+				Console.WriteLine((created == null) ? path + " not created" : path + " created");
 			}
 			catch
 			{
 				return -1;
 			}
-			if (crcName != null)
+			if (created != null)
 			{
 				return 0;
 			}
