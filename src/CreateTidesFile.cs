@@ -83,7 +83,7 @@ namespace Torrimex.Navsuite.CreateTidesFile
 								// value here holds the AT_TIMZON attribute read last; the double
 								// unbox throws if that variant is not a boxed double, and the
 								// catch keeps any old file.
-								tides.Add(new TidePosition(pIGeoObject.GUID, pos, (float)((double)(value))));
+								tides.Add(new TidePosition(pIGeoObject.GUID, pos, (float)(double)value));
 							}
 						}
 						// Each object is released and nulled in the loop so the finally block only
@@ -111,8 +111,7 @@ namespace Torrimex.Navsuite.CreateTidesFile
 				stream = File.Create(path);
 				try
 				{
-					int count = tides.Count;
-					for (int i = 0; i < count; i++)
+					for (int i = 0; i < tides.Count; i++)
 					{
 						TidePosition tidePos = tides[i];
 						// Each record is 36 bytes with no header or count: 16-byte ID, two 8-byte
